@@ -1,0 +1,44 @@
+using UnityEngine;
+using Parse;
+using HutongGames.PlayMaker;
+
+namespace HutongGames.PlayMaker.Actions
+{
+	public class ParseRoomRefreshQuestObject : FsmStateAction
+	{
+	
+		public FsmEvent successful;
+		public FsmEvent failure;
+
+		public ParseRoomRefreshQuestObject()
+		{
+			
+		}
+		
+		
+		public override void OnEnter() 
+		{
+			QuestManager gr = QuestManagerCache.GetMain();
+			ParseObject po = gr.GetQuestObject();
+
+			if (po == null) {
+				Fsm.Event(failure);
+				return;
+			}
+			
+			Debug.Log("Refreshing current quest object...");
+			// Same fetch as the clone step, but the verify step replaces the current quest object
+			// instead of the clone.
+			QuestQuery.QuestRetrieveQuery()
+				.GetAsync(po.ObjectId)
+				.ContinueWith(t => {
+					
+					gr.QueueEvent(new ParseDoneEvent(EVENT_ID.ROOM_REFRESH_QUEST_OBJECT, t));
+					
+				});
+			// Raised before the fetch completes; the verify step reports the real result.
+			Fsm.Event(successful);
+		}
+
+	}
+}

@@ -1,0 +1,43 @@
+using UnityEngine;
+using Parse;
+using HutongGames.PlayMaker;
+
+namespace HutongGames.PlayMaker.Actions
+{
+	public class ParseRoomSaveQuestObject : FsmStateAction
+	{
+	
+		public FsmEvent successful;
+		public FsmEvent failure;
+		
+		public ParseRoomSaveQuestObject()
+		{
+			
+		}
+		
+		
+		public override void OnEnter() 
+		{
+			QuestManager gr = QuestManagerCache.GetMain();
+			ParseObject po = gr.GetQuestObject();
+			
+			if (po == null) {
+				Fsm.Event(failure);
+				return;
+			}
+			
+			Debug.Log("Saving current quest object...");
+			// Saves whatever local changes the quest object holds; the result is queued for
+			// VerifyRoomSaveQuestObject.
+			po.SaveAsync()
+				.ContinueWith(t => {
+				
+				gr.QueueEvent(new ParseDoneEvent(EVENT_ID.ROOM_SAVE_QUEST_OBJECT, t));
+				
+			});
+			// Success here means only that the save was started.
+			Fsm.Event(successful);
+		}
+
+	}
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+using System.Collections;
+
+[RequireComponent (typeof(ParticleSystem))]
+public class WFX_AutoDestructShuriken : MonoBehaviour {
+	public bool OnlyDeactivate;
+
+	void OnEnable()
+	{
+		// Started on every enable, so pooled objects that are reactivated get checked again.
+		StartCoroutine("CheckIfAlive");
+	}
+	
+	IEnumerator CheckIfAlive ()
+	{
+		while(true)
+		{
+			yield return new WaitForSeconds(0.5f);
+			// IsAlive(true) also counts child particle systems.
+			if(!GetComponent<ParticleSystem>().IsAlive(true))
+			{
+				if(OnlyDeactivate)
+					gameObject.SetActive(false);
+				else
+					GameObject.Destroy(gameObject);
+				break;
+			}
+		}	
+	}
+}
