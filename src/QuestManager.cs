@@ -726,7 +726,7 @@ public class QuestManager : MonoBehaviour
 	
 		string message = GetKillZombieMessage(ParseUser.CurrentUser.Get<string>("nickname"),
 			zombieKilled, DateTime.UtcNow);
-		messageListManager.Add(message, highlight: true);
+		messageListManager.Add(message, fromTop: true);
 		
 		int zombiesTotal = -1;
 		
@@ -1182,7 +1182,7 @@ public class QuestManager : MonoBehaviour
 						int killedZombies = 
 							imprintedPO.ContainsKey("zombieKilled") ? imprintedPO.Get<int>("zombieKilled") : -1;
 						
-						messageListManager.Add(GetKillZombieMessage(nickname, killedZombies, dateTime), highlight: false);
+						messageListManager.Add(GetKillZombieMessage(nickname, killedZombies, dateTime), fromTop: false);
 
 						if(killedZombies != -1)
 						{
