@@ -64,7 +64,7 @@ public class LoginMachine
         Debug.Log("Logging in...");
         ParseUser.LogInAsync(device_id, user_name).ContinueWith(t =>
         {
-            main.QueueEvent(new ParseDoneEvent(EVENT_ID.LOGOUT, t));
+            main.QueueEvent(new ParseDoneEvent(EVENT_ID.LOGIN, t));
         });
 	}
 

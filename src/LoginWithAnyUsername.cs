@@ -1,9 +1,10 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Parse;
 
 /// <summary>
-/// The login button handler has no body.
+/// Logs in with the typed name, which is also the password.
 /// </summary>
 public class LoginWithAnyUsername : MonoBehaviour
 {
@@ -11,5 +12,17 @@ public class LoginWithAnyUsername : MonoBehaviour
 
     public void DoLogin()
     {
+        string username = txtUsername.text;
+        ParseUser.LogInAsync(username, username).ContinueWith(t =>
+        {
+            if (t.IsFaulted)
+            {
+                Debug.LogError("Login failed: " + username);
+            }
+            else
+            {
+                Debug.Log("Logged in as " + username);
+            }
+        });
     }
 }

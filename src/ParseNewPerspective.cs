@@ -18,6 +18,7 @@ public class ParseNewPerspective : MonoBehaviour {
     public PlayMakerFSM enterRoomFSM;
 
     Queue<ParseDoneEvent> eventQueue;
+    LoginMachine loginMachine;
 
     public ParseDoneEvent evt = null;
 
@@ -47,6 +48,7 @@ public class ParseNewPerspective : MonoBehaviour {
 
 	void OnParseDone (ParseDoneEvent e) {
         evt = e;
+        loginMachine.OnEvent(e);
         switch (e.eventID)
 		{
             case EVENT_ID.SIGN_UP:
@@ -69,6 +71,7 @@ public class ParseNewPerspective : MonoBehaviour {
 
     public void AutoLogin()
     {
+        loginMachine.Start();
         loginFSM.SendEvent("Start");
     }
 
@@ -81,6 +84,7 @@ public class ParseNewPerspective : MonoBehaviour {
 
 
         eventQueue = new Queue<ParseDoneEvent>();
+        loginMachine = new LoginMachine(this);
 
     }
 	
@@ -96,6 +100,7 @@ public class ParseNewPerspective : MonoBehaviour {
             if (eventQueue.Count > 0)
                 OnParseDone(eventQueue.Dequeue());
         }
+        loginMachine.Update();
 
 
     }

@@ -16,7 +16,7 @@ public class QuestLocaliser
                 message = ScriptLocalization.Get("MULTIPLAYER/UNABLE_TO_LOGIN");
                 break;
             case LOCALISE_MESSAGE_TYPE.UNABLE_TO_TAKE_REWARD:
-                message = ScriptLocalization.Get("MULTIPLAYER/UNABLE_TO_LOGIN");
+                message = ScriptLocalization.Get("MULTIPLAYER/UNABLE_TO_TAKE_REWARD");
                 break;
             case LOCALISE_MESSAGE_TYPE.DISCONNECT:
                 message = ScriptLocalization.Get("MULTIPLAYER/DISCONNECT");

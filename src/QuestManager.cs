@@ -267,6 +267,7 @@ public class QuestManager : MonoBehaviour
 	public void OnVersionFailure()
 	{
 		Debug.Log("Version failure!");
+		failVersion = true;
 		coreFSM.SendEvent("VersionFailure");
 	}
 
@@ -511,10 +512,6 @@ public class QuestManager : MonoBehaviour
 		{
 			// in case the local nickname is not yet generated
 			DEFAULT_LOGIN_USERNAME = txtNickname.text == string.Empty ? SystemInfo.deviceUniqueIdentifier : txtNickname.text;	
-		}
-		else
-		{
-			DEFAULT_LOGIN_USERNAME = SystemInfo.deviceUniqueIdentifier;
 		}
 	}
 	
@@ -889,6 +886,10 @@ public class QuestManager : MonoBehaviour
 	
 	public void JoinQuest(string instanceUri)
 	{
+		ParseObject instance = new ParseObject(MultiplayerConst.Get.QUEST_1_USER_TABLE);
+		instance.ObjectId = instanceUri;
+		ParseUser.CurrentUser[MultiplayerConst.Get.QUEST_1_CURRENT_ACTIVE_INSTANCE] = instance;
+		DoJoinRoom();
 	}
 	
 	public void PrintQuestHash(string place)

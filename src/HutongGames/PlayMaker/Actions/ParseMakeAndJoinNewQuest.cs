@@ -16,6 +16,7 @@ namespace HutongGames.PlayMaker.Actions
 
             // The object gets its ObjectId only after this save succeeds.
             ParseObject quest = new ParseObject(MultiplayerConst.Get.QUEST_1_USER_TABLE);
+            main.SetQuestObject(quest);
 
             quest.SaveAsync().ContinueWith(t =>
             {
