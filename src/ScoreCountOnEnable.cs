@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Counts its Text from variableStart up to variableEnd each time it is enabled.
+/// Counts its Text from variableStart up to variableEnd each time it is enabled. With both equal
+/// there is nothing to count, and the text is left as it is.
 /// </summary>
 public class ScoreCountOnEnable : MonoBehaviour
 {
@@ -12,6 +13,7 @@ public class ScoreCountOnEnable : MonoBehaviour
 
     private Text txt;
     private float current;
+    private bool counting;
 
     void Awake()
     {
@@ -20,14 +22,23 @@ public class ScoreCountOnEnable : MonoBehaviour
 
     void OnEnable()
     {
+        counting = variableStart != variableEnd;
         current = variableStart;
-        txt.text = variableStart.ToString();
+        if (counting)
+        {
+            txt.text = variableStart.ToString();
+        }
     }
 
     void Update()
     {
+        if (!counting)
+        {
+            return;
+        }
         float speed = Mathf.Abs(variableEnd - variableStart) / duration;
         current = Mathf.MoveTowards(current, variableEnd, speed * Time.deltaTime);
         txt.text = ((int)current).ToString();
+        counting = current != variableEnd;
     }
 }
