@@ -254,7 +254,7 @@ public class Lobby
             m.RefreshRoomUserGUI();
             m.RefreshRoomWinLoseGUI();
         })).On("FINISHED", "IDLE");
-        core.Fsm.State("SaveRoom", new ParseRoomSaveQuestObject { successful = S, failure = F }).On("SUCCESS", "SavingRoom").On("FAILURE", "IDLE");
+        core.Fsm.State("SaveRoom", new Call(m.BlockOldRefreshFromOtherClientOnce), new ParseRoomSaveQuestObject { successful = S, failure = F }).On("SUCCESS", "SavingRoom").On("FAILURE", "IDLE");
         core.Fsm.State("SavingRoom").On("RoomSaveQuestObjectDone", "VerifySaveRoom");
         core.Fsm.State("VerifySaveRoom", new VerifyRoomSaveQuestObject { successful = S, failure = F }).On("SUCCESS", "RefreshRoom").On("FAILURE", "IDLE");
         core.Fsm.State("RefreshRoom", new ParseRoomRefreshQuestObject { successful = S, failure = F }).On("SUCCESS", "RefreshingRoom").On("FAILURE", "IDLE");
