@@ -270,6 +270,7 @@ namespace UnityEngine
         internal MonoBehaviour owner;
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal float wait;
+        internal int frame;
     }
 
     public class YieldInstruction { }
@@ -287,12 +288,14 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(Object obj, float at)> pendingDestroy = new List<(Object, float)>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        static int frameCount;
 
         /// <summary>Runs one frame: Start where due, Update, the tweens, coroutines, then destroys.</summary>
         public static void Frame(float deltaTime = 1f / 60f)
         {
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
+            frameCount++;
             List<MonoBehaviour> live = Behaviours();
             foreach (MonoBehaviour b in live)
             {
@@ -310,7 +313,7 @@ namespace UnityEngine
             DG.Tweening.DOTween.Tick(deltaTime);
             foreach (Coroutine c in coroutines.ToList())
             {
-                if (!coroutines.Contains(c)) continue;
+                if (!coroutines.Contains(c) || c.frame == frameCount) continue;
                 if (c.wait > 0f)
                 {
                     c.wait -= deltaTime;
@@ -492,7 +495,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            Coroutine c = new Coroutine { owner = owner };
+            Coroutine c = new Coroutine { owner = owner, frame = frameCount };
             c.stack.Push(routine);
             coroutines.Add(c);
             Step(c);
