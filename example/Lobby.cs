@@ -289,7 +289,7 @@ public class Lobby
         PlayMakerFSM reward = m.rewardFSM = Fsm("RewardFSM");
         reward.Fsm.State("IDLE").On("Start", "CheckTaken");
         reward.Fsm.State("CheckTaken", new CheckRewardAlreadyTaken { successful = S, failure = F }).On("SUCCESS", "Refused").On("FAILURE", "AddToTaken");
-        reward.Fsm.State("AddToTaken", new ParseAddCurrentPlayerToRewardTakenList()).On("AddCurrentPlayerToRewardTakenListDone", "VerifyTaken");
+        reward.Fsm.State("AddToTaken", new Call(m.BlockOldRefreshFromOtherClientOnce), new ParseAddCurrentPlayerToRewardTakenList()).On("AddCurrentPlayerToRewardTakenListDone", "VerifyTaken");
         reward.Fsm.State("VerifyTaken", new VerifyAddCurrentPlayerToRewardTakenList { successful = S, failure = F }).On("SUCCESS", "Rewarded").On("FAILURE", "Refused");
         reward.Fsm.State("Rewarded", new Call(() => { m.FinishTakeReward(); m.OnTakeRewardSuccessful(); })).On("FINISHED", "IDLE");
         reward.Fsm.State("Refused", new Call(() => { m.DoPopup((int)LOCALISE_MESSAGE_TYPE.UNABLE_TO_TAKE_REWARD); m.OnTakeRewardFailure(); })).On("FINISHED", "IDLE");

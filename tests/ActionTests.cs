@@ -167,7 +167,8 @@ public class AccountTests : TestBase
         if (roll != null) PlayerPrefs.SetInt("MP_UNLOCK_ROLL", roll.Value);
         MultiplayerPreview preview = Make<MultiplayerPreview>();
         preview.gameObject.SetActive(true);
-        Host.RunUntil(() => !preview.enabled, 0.3f);
+        Await(() => Field<bool>(preview, "done"));
+        Host.Frame();
         return preview;
     }
 

@@ -239,7 +239,7 @@ public class RoomTests : TestBase
             new Dictionary<string, object> { { "message", "ONLINE" }, { "username", "rex" } }, r => { }, e => { });
         Assert.True(lastSeen.ContainsKey("rex"));
 
-        Host.Run(0.5f);
+        Settle();
         new Pubnub("p", "s").Publish<IDictionary<string, object>>(room.ObjectId,
             new Dictionary<string, object> { { "username", "zed" } }, r => { }, e => { });
         Assert.False(lastSeen.ContainsKey("zed"));
@@ -250,7 +250,7 @@ public class RoomTests : TestBase
     public void BlockOldRefreshDropsAFetchInFlight()
     {
         Join();
-        Host.Run(0.5f);
+        Settle();
         main.refreshFSM.SendEvent("RefreshRoom");
         Assert.Equal("Fetching", main.refreshFSM.ActiveStateName);
         main.BlockOldRefreshFromOtherClientOnce();
@@ -288,7 +288,7 @@ public class RoomTests : TestBase
         Join();
         main.DoKillZombies(50);
         Await(() => StoredZombiesLeft() == 913 && main.coreFSM.ActiveStateName == "IDLE" && main.txtRank.text == "★1");
-        Host.Run(0.5f);
+        Settle();
         main.GetQuestObject()["win"] = true;
         main.RefreshRoomWinLoseGUI();
         Assert.True(main.popupReward.gameObject.activeSelf);

@@ -68,6 +68,13 @@ public abstract class TestBase : IDisposable
         Assert.True(Host.RunUntil(condition), "timed out");
     }
 
+    /// <summary>Until no refresh is pending or in flight.</summary>
+    protected void Settle()
+    {
+        Await(() => main.refreshFSM.ActiveStateName == "IDLE" && main.refreshRoomUserFSM.ActiveStateName == "IDLE"
+            && !Field<bool>(main, "needRefreshRoom") && !Field<bool>(main, "needRefreshRoomUser") && InRoom());
+    }
+
     protected bool InRoom()
     {
         return main.pnlRoom.gameObject.activeSelf && main.coreFSM.ActiveStateName == "IDLE";
