@@ -202,6 +202,27 @@ public class RoomTests : TestBase
     }
 
     [Fact]
+    public void RoomUsersAreOnlineWhenSeenWithinTwoMinutes()
+    {
+        room = Lobby.SaveOpenRoom("Rex", 37);
+        foreach (var (player, ago) in new[] { ("rex", 600), ("zed", 30) })
+        {
+            ParseObject seen = new ParseObject("RoomPlayerLastSeen");
+            seen["roomInstanceID"] = room.ObjectId;
+            seen["playerID"] = player;
+            seen["nickname"] = player.ToUpper();
+            seen["lastSeen"] = DateTime.UtcNow.AddSeconds(-ago);
+            seen.SaveAsync().Wait();
+        }
+        StartLobby().DoStart();
+        Await(InRoom);
+        var online = Field<Dictionary<string, bool>>(main, "userIDToIsOnline");
+        Assert.False(online["rex"]);
+        Assert.True(online["zed"]);
+        Assert.Equal("ZED", Field<Dictionary<string, string>>(main, "userIDToNickname")["zed"]);
+    }
+
+    [Fact]
     public void KillsBroughtBackFromAGameAreSavedToTheRoom()
     {
         Join();
