@@ -122,7 +122,6 @@ namespace Parse
 
         public bool ContainsKey(string key) { lock (data) return data.ContainsKey(key); }
         public T Get<T>(string key) { return (T)Convert(typeof(T), this[key]); }
-        public IEnumerable<string> Keys { get { lock (data) return data.Keys.ToList(); } }
 
         public void Remove(string key)
         {
@@ -132,8 +131,6 @@ namespace Parse
                 ops[key] = new Op { Kind = OpKind.Delete };
             }
         }
-
-        public void Increment(string key) { Increment(key, 1); }
 
         public void Increment(string key, long amount)
         {

@@ -181,8 +181,6 @@ namespace UnityEngine
             MethodInfo m = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             return StartCoroutine((IEnumerator)m.Invoke(this, null));
         }
-
-        public void StopAllCoroutines() { Host.coroutines.RemoveAll(c => c.owner == this); }
     }
 
     public class Transform : Component, IEnumerable
@@ -684,7 +682,6 @@ namespace UnityEngine
         public static bool HasKey(string key) { return prefs.ContainsKey(key); }
         public static void DeleteKey(string key) { prefs.Remove(key); }
         public static void DeleteAll() { prefs.Clear(); }
-        public static void Save() { }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
