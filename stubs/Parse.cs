@@ -138,11 +138,12 @@ namespace Parse
             {
                 object old;
                 data.TryGetValue(key, out old);
+                object sum = Sum(old, amount);
                 Op op;
-                bool pending = ops.TryGetValue(key, out op) && op.Kind == OpKind.Increment;
-                if (ops.TryGetValue(key, out op) && op.Kind != OpKind.Increment) ops[key] = new Op { Kind = OpKind.Set, Value = Sum(old, amount) };
-                else ops[key] = new Op { Kind = OpKind.Increment, Value = (pending ? (long)op.Value : 0L) + amount };
-                data[key] = Sum(old, amount);
+                if (!ops.TryGetValue(key, out op)) ops[key] = new Op { Kind = OpKind.Increment, Value = amount };
+                else if (op.Kind == OpKind.Increment) op.Value = (long)op.Value + amount;
+                else ops[key] = new Op { Kind = OpKind.Set, Value = sum };
+                data[key] = sum;
             }
         }
 
