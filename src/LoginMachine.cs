@@ -93,6 +93,9 @@ public class LoginMachine
                     }
                 }
 
+				if (!activated) {
+					break;
+				}
 				current = STEPS.DO_SIGN_UP;
                 SignUp();
 			}

@@ -86,17 +86,17 @@ public class PlayerListManager : MonoBehaviour
 
     public void Add(string rank, string name, string stat, string contribute)
     {
+        if (activeItemCount >= items.Length)
+        {
+            activeItemCount = items.Length - 1;
+        }
+
         PlayerListItem toUse = items[activeItemCount++];
         
         toUse.txtRank.text = rank;
         toUse.txtName.text = name;
         toUse.txtStat.text = stat;
         toUse.txtContributes.text = contribute;
-
-        if (activeItemCount >= items.Length)
-        {
-            activeItemCount = items.Length - 1;
-        }
 
         Resize();
     }

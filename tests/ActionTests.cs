@@ -151,6 +151,21 @@ public class AccountTests : TestBase
     }
 
     [Fact]
+    public void OlderLoginStopsOnAVersionMismatch()
+    {
+        Consts(Lobby.SaveServerSettings("rev.9", 50));
+        ParseNewPerspective perspective = Make<ParseNewPerspective>();
+        perspective.loginFSM = perspective.gameObject.AddComponent<PlayMakerFSM>();
+        perspective.gameObject.SetActive(true);
+        perspective.AutoLogin();
+        Await(() => perspective.evt != null);
+        Host.Run(1f);
+        Assert.Equal(EVENT_ID.VERSION_CHECK, perspective.evt.eventID);
+        Assert.Empty(ParseObject.GetQuery("_User").FindAsync().Result);
+        Assert.Null(ParseUser.CurrentUser);
+    }
+
+    [Fact]
     public void ParseLogoutLogsOutWhenLoaded()
     {
         new ParseUser { Username = "me", Password = "me" }.SignUpAsync().Wait();

@@ -100,8 +100,10 @@ public class UiTests : TestBase
         Assert.Equal("Ace", list.items[0].txtName.text);
         Assert.Equal(-60f, list.GetComponent<RectTransform>().sizeDelta.y);
         list.Add("2", "Rex", "4", "40%");
+        Assert.Equal(-20f, list.GetComponent<RectTransform>().sizeDelta.y);
         list.Add("3", "Zed", "1", "10%");
         Assert.Equal("Zed", list.items[1].txtName.text);
+        Assert.Equal(-20f, list.GetComponent<RectTransform>().sizeDelta.y);
         list.Clear();
         Assert.All(list.items, i => Assert.Equal(string.Empty, i.txtName.text));
         Assert.Equal(-100f, list.GetComponent<RectTransform>().sizeDelta.y);
