@@ -29,6 +29,13 @@ public class Lobby
         }
     }
 
+    /// <summary>PlayMaker's every-frame call of a lobby method, while its object is active.</summary>
+    class EveryFrame : MonoBehaviour
+    {
+        public Action action;
+        void Update() { action(); }
+    }
+
     static readonly FsmEvent S = new FsmEvent("SUCCESS"), F = new FsmEvent("FAILURE");
 
     /// <summary>The server's settings row, as the game's server holds it.</summary>
@@ -113,6 +120,7 @@ public class Lobby
         lobby.consts.SERVER_SETTING_ID = serverSettingId;
         lobby.consts.gameObject.SetActive(true);
         lobby.pubnub = Ui<PubnubManager>("PubnubManager", null);
+        Ui<PlayingDataManager>("PlayingDataManager", null);
 
         Transform canvas = new GameObject("UICanvas") { tag = "UICanvas" }.transform;
         QuestManager m = lobby.main = Ui<QuestManager>("QuestManager", canvas, false);
@@ -125,6 +133,8 @@ public class Lobby
         m.popup = Popup("Popup", t);
         m.popupDC = Popup("PopupDisconnected", t);
         m.popupWrongVersion = Popup("PopupWrongVersion", t);
+        m.popupDC.text.text = QuestLocaliser.GetLocaliseMessage(LOCALISE_MESSAGE_TYPE.DISCONNECT);
+        m.popupWrongVersion.text.text = QuestLocaliser.GetLocaliseMessage(LOCALISE_MESSAGE_TYPE.WRONG_VERSION);
         m.popupDisclaimer = Popup("PopupDisclaimer", t);
         m.popupReward = Popup("PopupReward", t);
         m.popupFeedback = InputPanel("PopupFeedback", t);
@@ -134,6 +144,7 @@ public class Lobby
         m.pnlSelectQuest = Panel("SelectQuest", t);
 
         Transform room = m.pnlRoom = Panel("Room", t, false);
+        Ui<EveryFrame>("Clock", room).action = m.DoClientSimulation;
         RectTransform scroll = (RectTransform)Panel("Scroll", room);
         scroll.sizeDelta = new Vector2(400, 100);
         m.playerListManager = Ui<PlayerListManager>("PlayerList", scroll);
@@ -238,7 +249,8 @@ public class Lobby
         PlayMakerFSM core = m.coreFSM = Fsm("CoreFSM");
         core.FsmVariables.GetFsmBool("isLogined").Value = false;
         core.Fsm.State("IDLE").On("Start", "Login").On("SaveRoom", "SaveRoom").On("RefreshRoomGUI", "RefreshRoomGUI")
-            .On("RefreshRoomUserGUI", "RefreshRoomUserGUI").On("TakeReward", "TakeReward");
+            .On("RefreshRoomUserGUI", "RefreshRoomUserGUI").On("TakeReward", "TakeReward")
+            .On("JoinRoomSuccessful", "ShowRoom").On("JoinRoomFailure", "JoinRoomFailed");
         core.Fsm.State("Login", new Call(() => { m.ShowLoading(); m.DoLogin(); }))
             .On("LoginSuccessful", "JoinRoom").On("LoginFailure", "LoginFailed").On("VersionFailure", "VersionFailed");
         core.Fsm.State("LoginFailed", new Call(() => { m.CloseLoading(); m.DoPopup((int)LOCALISE_MESSAGE_TYPE.UNABLE_TO_LOGIN); })).On("FINISHED", "IDLE");

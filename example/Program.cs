@@ -41,6 +41,8 @@ public static class Program
         lobby = Lobby.Build(settingsId);
         int before = room.Get<int>("zombiesLeft");
         Host.RunUntil(() => InRoom(lobby) && Stored(room).Get<int>("zombiesLeft") == before - kills && lobby.main.coreFSM.ActiveStateName == "IDLE", 10);
+        Host.Frame();
+        Host.RunUntil(() => Settled(lobby), 10);
         Host.Run(1f);
         Show(lobby, "Back from the game with " + kills + " kills");
         Console.WriteLine("Stored room zombiesLeft: " + Stored(room).Get<int>("zombiesLeft"));
@@ -50,6 +52,13 @@ public static class Program
     static bool InRoom(Lobby lobby)
     {
         return lobby.main.pnlRoom.gameObject.activeSelf && lobby.main.coreFSM.ActiveStateName == "IDLE";
+    }
+
+    /// <summary>No refresh in flight: what the room shows stays until the clock moves it.</summary>
+    static bool Settled(Lobby lobby)
+    {
+        QuestManager m = lobby.main;
+        return InRoom(lobby) && m.refreshFSM.ActiveStateName == "IDLE" && m.refreshRoomUserFSM.ActiveStateName == "IDLE";
     }
 
     static ParseObject Stored(ParseObject room)

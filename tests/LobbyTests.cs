@@ -54,6 +54,7 @@ public class LoginTests : TestBase
     {
         StartLobby("rev.9").DoStart();
         Await(() => main.popupWrongVersion.gameObject.activeSelf);
+        Assert.Equal(QuestLocaliser.GetLocaliseMessage(LOCALISE_MESSAGE_TYPE.WRONG_VERSION), main.popupWrongVersion.text.text);
         Host.Frame();
         Assert.Null(Application.loadedLevelName);
         main.popupWrongVersion.Close();
@@ -147,7 +148,9 @@ public class RoomTests : TestBase
 
         button.txtUri.text = second.ObjectId;
         button.DoJoinQuest();
-        Await(() => lobby.pubnub.Channal == second.ObjectId);
+        Await(() => lobby.pubnub.Channal == second.ObjectId && InRoom());
+        Assert.EndsWith("10/1000", main.txtProgress.text);
+        Assert.False(main.pnlSelectQuest.gameObject.activeSelf);
 
         button.txtUri.text = "bogusid000";
         button.DoJoinQuest();
@@ -178,6 +181,10 @@ public class RoomTests : TestBase
         Assert.Equal(Color.yellow, main.rank2Outline.effectColor);
         Assert.Equal("1000", main.txtRank1Reward.text);
         Assert.StartsWith("01:19:", main.txtTimeLimit.text);
+        Settle();
+        float timeLeft = main.sliderTimeLimit.value;
+        Host.Run(2f);
+        Assert.True(main.sliderTimeLimit.value < timeLeft);
 
         main.DoKillZombies(50);
         Assert.Contains("Ace", ChildTexts(main.messageListManager.transform)[0].text);
@@ -286,6 +293,7 @@ public class RoomTests : TestBase
         Host.Frame();
         Assert.Equal("Disconnected", main.disconnectFSM.ActiveStateName);
         Assert.True(main.popupDC.gameObject.activeSelf);
+        Assert.Equal(QuestLocaliser.GetLocaliseMessage(LOCALISE_MESSAGE_TYPE.DISCONNECT), main.popupDC.text.text);
         Assert.Equal("STOPPED", main.refreshFSM.ActiveStateName);
     }
 
@@ -305,8 +313,8 @@ public class RoomTests : TestBase
     [Fact]
     public void WonQuestPaysKillAndRankRewardsOnce()
     {
-        Make<PlayingDataManager>().gameObject.SetActive(true);
         Join();
+        Assert.True(PlayingDataManager.Instance.gameObject.activeInHierarchy);
         main.DoKillZombies(50);
         Await(() => StoredZombiesLeft() == 913 && main.coreFSM.ActiveStateName == "IDLE" && main.txtRank.text == "★1");
         Settle();
@@ -317,8 +325,8 @@ public class RoomTests : TestBase
         Assert.Equal(1500, PlayerPrefs.GetInt("MP_REWARD_AMOUNT"));
         Assert.All(main.btnActions, b => Assert.False(b.interactable));
 
-        main.DoTakeReward();
-        Await(() => PlayerPrefs.GetInt("coins") == 1500 && main.rewardFSM.ActiveStateName == "IDLE");
+        main.DoBtnTakeReward();
+        Await(() => PlayerPrefs.GetInt("coins") == 1500 && main.rewardFSM.ActiveStateName == "IDLE" && main.coreFSM.ActiveStateName == "IDLE");
         Assert.Equal("+ $1500", main.popup.text.text);
         Assert.Contains(Me, Stored("Quest1Instance", room.ObjectId).Get<IList<string>>("playersWhoTookReward"));
 
