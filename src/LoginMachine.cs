@@ -90,6 +90,9 @@ public class LoginMachine
                             Debug.LogError("Version mismatch");
                             activated = false;
                         }
+                    } else {
+                        Debug.LogError("Version missing");
+                        activated = false;
                     }
                 }
 
@@ -116,8 +119,14 @@ public class LoginMachine
 			break;
 
 		case STEPS.DO_LOGIN:
-			Debug.Log ("LoginMachine Completed Successfully!");
-			activated = false;
+			if (e.eventID == EVENT_ID.LOGIN) {
+				if ((e.task as Task).IsFaulted) {
+					Debug.LogError("LoginMachine Error!");
+				} else {
+					Debug.Log ("LoginMachine Completed Successfully!");
+				}
+				activated = false;
+			}
 			break;
 
 		default:

@@ -52,7 +52,7 @@ public class MultiplayerPreview : MonoBehaviour
         var query = ParseObject.GetQuery(MultiplayerConst.Get.SERVER_SETTING_TABLE);
 
         // Runs off the main thread, so it only sets fields and lets Update use Unity APIs.
-        query.GetAsync(MultiplayerConst.Get.SERVER_SETTING_ID).ContinueWith(t =>
+        logout.ContinueWith(l => query.GetAsync(MultiplayerConst.Get.SERVER_SETTING_ID)).Unwrap().ContinueWith(t =>
         {
             if (t.IsFaulted)
             {

@@ -673,6 +673,9 @@ public class QuestManager : MonoBehaviour
 	{
 		PubnubBroadcastRefresh();
 		PubnubManager.Instance.OnMessage -= OnMessage;
+		// Start and RegisterPubnub each add it once.
+		PubnubManager.Instance.OnDisconnected -= OnDisconnected;
+		PubnubManager.Instance.OnDisconnected -= OnDisconnected;
 	}
 
 	private void FinishRoomReturnAction()
@@ -1632,10 +1635,14 @@ public class QuestManager : MonoBehaviour
 		
 		if(popupFeedback.submit)
 		{
-			SubmitFeedback(popupFeedback.input.text);
+			string feedback = popupFeedback.input.text;
+			SubmitFeedback(feedback);
 			popupFeedback.Reset();
-			popup.text.text = QuestLocaliser.GetLocaliseMessage(LOCALISE_MESSAGE_TYPE.FEEDBACK_SUBMITTED);
-			popup.ShowUp();
+			if(feedback != string.Empty)
+			{
+				popup.text.text = QuestLocaliser.GetLocaliseMessage(LOCALISE_MESSAGE_TYPE.FEEDBACK_SUBMITTED);
+				popup.ShowUp();
+			}
 		}
 		
 		if(pnlEnterProfileName.submit)

@@ -65,6 +65,7 @@ public class ActionTests : TestBase
         {
             (new VerifySaveUserNickname(), EVENT_ID.SAVE_USER_NICKNAME, Task.FromException(down)),
             (new VerifyGetActiveQuest(), EVENT_ID.GET_ACTIVE_QUEST, Task.FromException<ParseObject>(new TimeoutException())),
+            (new VerifyGetActiveQuest(), EVENT_ID.GET_ACTIVE_QUEST, Task.FromException<ParseObject>(down)),
             (new CacheActiveQuest(), EVENT_ID.GET_ACTIVE_QUEST, Task.FromException<ParseObject>(down)),
             (new TryJoinOtherPlayerRoom(), EVENT_ID.FIND_AVAILABLE_ROOM, Task.FromException<IEnumerable<ParseObject>>(down)),
             (new VerifyTryJoinOtherPlayerRoom(), EVENT_ID.JOIN_ROOM_TRY_JOIN, Task.FromException(down)),
@@ -90,6 +91,8 @@ public class ActionTests : TestBase
             Assert.True("failure" == Run(Named((dynamic)c.action)).ActiveStateName, name + " on a fault");
         }
         main.evt = new ParseDoneEvent(EVENT_ID.VERSION_CHECK, Task.FromException<ParseObject>(down));
+        Assert.Equal("failure", Run(Named(new VerifyVersionCheckPMA())).ActiveStateName);
+        main.evt = new ParseDoneEvent(EVENT_ID.VERSION_CHECK, Task.FromResult(new ParseObject("ServerSettings")));
         Assert.Equal("failure", Run(Named(new VerifyVersionCheckPMA())).ActiveStateName);
         main.evt = new ParseDoneEvent(EVENT_ID.LOGIN, Task.FromException<ParseUser>(down));
         Assert.Equal("failure", Run(Named(new VerifyLogin())).ActiveStateName);
@@ -163,6 +166,23 @@ public class AccountTests : TestBase
         Assert.Equal(EVENT_ID.VERSION_CHECK, perspective.evt.eventID);
         Assert.Empty(ParseObject.GetQuery("_User").FindAsync().Result);
         Assert.Null(ParseUser.CurrentUser);
+    }
+
+    [Fact]
+    public void OlderLoginReportsAFailedLogin()
+    {
+        Consts(Lobby.SaveServerSettings("rev.0", 50));
+        new ParseUser { Username = SystemInfo.deviceUniqueIdentifier, Password = "other" }.SignUpAsync().Wait();
+        ParseNewPerspective perspective = Make<ParseNewPerspective>();
+        perspective.loginFSM = perspective.gameObject.AddComponent<PlayMakerFSM>();
+        perspective.gameObject.SetActive(true);
+        string log = Captured(() =>
+        {
+            perspective.AutoLogin();
+            Await(() => perspective.evt != null && perspective.evt.eventID == EVENT_ID.LOGIN);
+        });
+        Assert.Contains("LoginMachine Error!", log);
+        Assert.DoesNotContain("Completed Successfully", log);
     }
 
     [Fact]

@@ -298,6 +298,17 @@ public class RoomTests : TestBase
     }
 
     [Fact]
+    public void DestroyedLobbyHearsNoDisconnect()
+    {
+        Join();
+        UnityEngine.Object.Destroy(main.gameObject);
+        Host.Frame();
+        PubnubNetwork.Cut();
+        Host.Frame();
+        Assert.False(Field<bool>(main, "needDisconnect"));
+    }
+
+    [Fact]
     public void LeavingTheRoomShowsQuestSelectAndStopsTheBackend()
     {
         Join();
@@ -358,7 +369,8 @@ public class LobbyPanelTests : TestBase
         StartLobby().DoOpenFeedbackPanel();
         main.popupFeedback.Submit();
         Host.Frame();
-        Assert.True(main.IsPopupOpen());
+        Assert.False(main.IsPopupOpen());
+        Assert.Empty(ParseObject.GetQuery("Feedback").FindAsync().Result);
         main.DoOpenFeedbackPanel();
         main.popupFeedback.input.text = "More zombies";
         main.popupFeedback.Submit();

@@ -26,9 +26,9 @@ namespace HutongGames.PlayMaker.Actions
                 {
                     try
                     {
-                        // Only ObjectNotFound fires an event. Other Parse errors in the loop fire
-                        // nothing, and an error that is not a ParseException makes the cast throw,
-                        // which the catch turns into failure.
+                        // ObjectNotFound fires invalidQuestId; other Parse errors fire failure, and an
+                        // error that is not a ParseException makes the cast throw, which the catch
+                        // turns into failure.
                         foreach (var e in task.Exception.InnerExceptions)
                         {
                             ParseException parseEx = (ParseException)e;
@@ -37,9 +37,10 @@ namespace HutongGames.PlayMaker.Actions
                                 // Invalid data.
                                 main.Log("Quest Id is bogus");
                                 Fsm.Event(this.invalidQuestId);
-                                break;
+                                return;
                             }
                         }
+                        Fsm.Event(this.failure);
                     }
                     catch (Exception ex)
                     {

@@ -31,8 +31,7 @@ namespace HutongGames.PlayMaker.Actions
                 else
                 {
                     ParseObject result = task.Result;
-                    // If the version column is missing, no event is fired and the state machine
-                    // stays here.
+                    // A missing version column fails the check.
                     if (result.ContainsKey(MultiplayerConst.Get.SERVER_VER_COL_NAME))
                     {
                         string val = result.Get<string>(MultiplayerConst.Get.SERVER_VER_COL_NAME);
@@ -51,6 +50,7 @@ namespace HutongGames.PlayMaker.Actions
                             return;
                         }
                     }
+                    Fsm.Event(failure);
                 }
             }
         }
