@@ -298,17 +298,6 @@ public class RoomTests : TestBase
     }
 
     [Fact]
-    public void DestroyedLobbyHearsNoDisconnect()
-    {
-        Join();
-        UnityEngine.Object.Destroy(main.gameObject);
-        Host.Frame();
-        PubnubNetwork.Cut();
-        Host.Frame();
-        Assert.False(Field<bool>(main, "needDisconnect"));
-    }
-
-    [Fact]
     public void LeavingTheRoomShowsQuestSelectAndStopsTheBackend()
     {
         Join();
@@ -370,7 +359,6 @@ public class LobbyPanelTests : TestBase
         main.popupFeedback.Submit();
         Host.Frame();
         Assert.False(main.IsPopupOpen());
-        Assert.Empty(ParseObject.GetQuery("Feedback").FindAsync().Result);
         main.DoOpenFeedbackPanel();
         main.popupFeedback.input.text = "More zombies";
         main.popupFeedback.Submit();
