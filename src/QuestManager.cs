@@ -1638,7 +1638,7 @@ public class QuestManager : MonoBehaviour
 			string feedback = popupFeedback.input.text;
 			SubmitFeedback(feedback);
 			popupFeedback.Reset();
-			if(feedback != string.Empty)
+			if(!string.IsNullOrEmpty(feedback))
 			{
 				popup.text.text = QuestLocaliser.GetLocaliseMessage(LOCALISE_MESSAGE_TYPE.FEEDBACK_SUBMITTED);
 				popup.ShowUp();

@@ -134,12 +134,19 @@ public class AccountTests : TestBase
         return consts;
     }
 
+    /// <summary>The older login's component with its FSM, before it is loaded.</summary>
+    static ParseNewPerspective Perspective(string version)
+    {
+        Consts(Lobby.SaveServerSettings(version, 50));
+        ParseNewPerspective perspective = Make<ParseNewPerspective>();
+        perspective.loginFSM = perspective.gameObject.AddComponent<PlayMakerFSM>();
+        return perspective;
+    }
+
     [Fact]
     public void OlderLoginRunsLoginMachineThroughParseNewPerspective()
     {
-        Consts(Lobby.SaveServerSettings("rev.0", 50));
-        ParseNewPerspective perspective = Make<ParseNewPerspective>();
-        perspective.loginFSM = perspective.gameObject.AddComponent<PlayMakerFSM>();
+        ParseNewPerspective perspective = Perspective("rev.0");
         perspective.txtLog = perspective.gameObject.AddComponent<Text>();
         perspective.gameObject.SetActive(true);
         perspective.AutoLogin();
@@ -156,9 +163,7 @@ public class AccountTests : TestBase
     [Fact]
     public void OlderLoginStopsOnAVersionMismatch()
     {
-        Consts(Lobby.SaveServerSettings("rev.9", 50));
-        ParseNewPerspective perspective = Make<ParseNewPerspective>();
-        perspective.loginFSM = perspective.gameObject.AddComponent<PlayMakerFSM>();
+        ParseNewPerspective perspective = Perspective("rev.9");
         perspective.gameObject.SetActive(true);
         perspective.AutoLogin();
         Await(() => perspective.evt != null);
@@ -171,10 +176,8 @@ public class AccountTests : TestBase
     [Fact]
     public void OlderLoginReportsAFailedLogin()
     {
-        Consts(Lobby.SaveServerSettings("rev.0", 50));
         new ParseUser { Username = SystemInfo.deviceUniqueIdentifier, Password = "other" }.SignUpAsync().Wait();
-        ParseNewPerspective perspective = Make<ParseNewPerspective>();
-        perspective.loginFSM = perspective.gameObject.AddComponent<PlayMakerFSM>();
+        ParseNewPerspective perspective = Perspective("rev.0");
         perspective.gameObject.SetActive(true);
         string log = Captured(() =>
         {
