@@ -19,8 +19,7 @@ namespace HutongGames.PlayMaker.Actions
             // run before another event replaces main.evt.
             if (evt.eventID == EVENT_ID.GET_ACTIVE_QUEST)
             {
-                var data = evt.task as Task<ParseObject>;
-                var task = data;
+                var task = evt.task as Task<ParseObject>;
                 if (task.IsFaulted == true)
                 {
                     Fsm.Event(this.failure);

@@ -16,15 +16,15 @@ namespace HutongGames.PlayMaker.Actions
 
 			Debug.Log("Adding player to reward taken list...");
 
-			QuestManager gr = QuestManagerCache.GetMain();
+			QuestManager main = QuestManagerCache.GetMain();
 
-			ParseObject game = gr.GetQuestObject();
+			ParseObject quest = main.GetQuestObject();
 			// Unique add: a player already on the list is not added twice.
-			game.AddRangeUniqueToList("playersWhoTookReward",new[]{ParseUser.CurrentUser.ObjectId});
+			quest.AddRangeUniqueToList("playersWhoTookReward",new[]{ParseUser.CurrentUser.ObjectId});
 			// Raises no FSM event; the state must move on by itself or through the verify step.
-			game.SaveAsync().ContinueWith(t => {
+			quest.SaveAsync().ContinueWith(t => {
 				
-				gr.QueueEvent(new ParseDoneEvent(EVENT_ID.ADD_CURRENT_PLAYER_TO_REWARD_TAKEN_LIST, t));
+				main.QueueEvent(new ParseDoneEvent(EVENT_ID.ADD_CURRENT_PLAYER_TO_REWARD_TAKEN_LIST, t));
 				
 			});
 		}

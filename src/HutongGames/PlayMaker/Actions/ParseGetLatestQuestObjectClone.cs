@@ -18,8 +18,8 @@ namespace HutongGames.PlayMaker.Actions
 		
 		public override void OnEnter() 
 		{
-			QuestManager gr = QuestManagerCache.GetMain();
-			ParseObject po = gr.GetQuestObject();
+			QuestManager main = QuestManagerCache.GetMain();
+			ParseObject po = main.GetQuestObject();
 
 			if (po == null) {
 				Fsm.Event(failure);
@@ -33,7 +33,7 @@ namespace HutongGames.PlayMaker.Actions
 				.GetAsync(po.ObjectId)
 				.ContinueWith(t => {
 					
-					gr.QueueEvent(new ParseDoneEvent(EVENT_ID.GET_LATEST_QUEST_OBJECT_CLONE, t));
+					main.QueueEvent(new ParseDoneEvent(EVENT_ID.GET_LATEST_QUEST_OBJECT_CLONE, t));
 					
 				});
 			// Fires before the fetch finishes, so success means only that the request was sent.

@@ -17,8 +17,8 @@ namespace HutongGames.PlayMaker.Actions
 		
 		public override void OnEnter() 
 		{
-			QuestManager gr = QuestManagerCache.GetMain();
-			ParseObject po = gr.GetQuestObject();
+			QuestManager main = QuestManagerCache.GetMain();
+			ParseObject po = main.GetQuestObject();
 			
 			if (po == null) {
 				Fsm.Event(failure);
@@ -33,7 +33,7 @@ namespace HutongGames.PlayMaker.Actions
 				.FindAsync()
 				.ContinueWith(t => {
 
-				gr.QueueEvent(new ParseDoneEvent(EVENT_ID.GET_LATEST_ROOM_PLAYER_LAST_SEEN_CLONE, t));
+				main.QueueEvent(new ParseDoneEvent(EVENT_ID.GET_LATEST_ROOM_PLAYER_LAST_SEEN_CLONE, t));
 				
 			});
 			// Success is raised at once, before the query returns; the outcome is checked by the

@@ -18,8 +18,8 @@ namespace HutongGames.PlayMaker.Actions
 		
 		public override void OnEnter() 
 		{
-			QuestManager gr = QuestManagerCache.GetMain();
-			ParseObject po = gr.GetQuestObject();
+			QuestManager main = QuestManagerCache.GetMain();
+			ParseObject po = main.GetQuestObject();
 
 			if (po == null) {
 				Fsm.Event(failure);
@@ -33,7 +33,7 @@ namespace HutongGames.PlayMaker.Actions
 				.GetAsync(po.ObjectId)
 				.ContinueWith(t => {
 					
-					gr.QueueEvent(new ParseDoneEvent(EVENT_ID.ROOM_REFRESH_QUEST_OBJECT, t));
+					main.QueueEvent(new ParseDoneEvent(EVENT_ID.ROOM_REFRESH_QUEST_OBJECT, t));
 					
 				});
 			// Raised before the fetch completes; the verify step reports the real result.

@@ -18,8 +18,8 @@ namespace HutongGames.PlayMaker.Actions
 		
 		public override void OnEnter() 
 		{
-			QuestManager gr = QuestManagerCache.GetMain();
-			ParseObject po = gr.GetQuestObject();
+			QuestManager main = QuestManagerCache.GetMain();
+			ParseObject po = main.GetQuestObject();
 			
 			if (po == null) {
 				Fsm.Event(failure);
@@ -32,7 +32,7 @@ namespace HutongGames.PlayMaker.Actions
 			po.SaveAsync()
 				.ContinueWith(t => {
 				
-				gr.QueueEvent(new ParseDoneEvent(EVENT_ID.ROOM_SAVE_QUEST_OBJECT, t));
+				main.QueueEvent(new ParseDoneEvent(EVENT_ID.ROOM_SAVE_QUEST_OBJECT, t));
 				
 			});
 			// Success here means only that the save was started.

@@ -47,8 +47,7 @@ namespace HutongGames.PlayMaker.Actions
             {
                 // The room list is the result of the FIND_AVAILABLE_ROOM query that
                 // ParseFindAvailableRooms started.
-                var data = evt.task as Task<IEnumerable<ParseObject>>;
-                var task = data;
+                var task = evt.task as Task<IEnumerable<ParseObject>>;
                 if (task.IsFaulted == true)
                 {
                     Fsm.Event(this.failure);

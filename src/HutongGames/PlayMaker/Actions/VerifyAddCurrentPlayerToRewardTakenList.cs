@@ -17,11 +17,11 @@ namespace HutongGames.PlayMaker.Actions
 		
 		public override void OnEnter() 
 		{
-			QuestManager gr = QuestManagerCache.GetMain();
-			ParseDoneEvent pde = gr.evt;
+			QuestManager main = QuestManagerCache.GetMain();
+			ParseDoneEvent evt = main.evt;
 
 			// Fails unless the queued event came from this reward save.
-			if (pde.eventID != EVENT_ID.ADD_CURRENT_PLAYER_TO_REWARD_TAKEN_LIST) 
+			if (evt.eventID != EVENT_ID.ADD_CURRENT_PLAYER_TO_REWARD_TAKEN_LIST) 
 			{
 				Fsm.Event(failure);
 				return;
@@ -29,7 +29,7 @@ namespace HutongGames.PlayMaker.Actions
 
 
 			// A save returns a plain Task, so only a fault can be checked.
-			var t = (pde.task as System.Threading.Tasks.Task);
+			var t = (evt.task as System.Threading.Tasks.Task);
 			
 			if (t.IsFaulted) 
 			{

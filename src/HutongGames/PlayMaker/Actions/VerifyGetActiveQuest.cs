@@ -20,8 +20,7 @@ namespace HutongGames.PlayMaker.Actions
             // Any other pending event id counts as failure.
             if (evt.eventID == EVENT_ID.GET_ACTIVE_QUEST)
             {
-                var data = evt.task as Task<ParseObject>;
-                var task = data;
+                var task = evt.task as Task<ParseObject>;
                 if (task.IsFaulted == true)
                 {
                     try

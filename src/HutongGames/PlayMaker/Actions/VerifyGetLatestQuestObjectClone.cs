@@ -17,11 +17,11 @@ namespace HutongGames.PlayMaker.Actions
 		
 		public override void OnEnter() 
 		{
-			QuestManager gr = QuestManagerCache.GetMain();
-			ParseDoneEvent pde = gr.evt;
+			QuestManager main = QuestManagerCache.GetMain();
+			ParseDoneEvent evt = main.evt;
 
 			// Any other pending event means this step is out of order and fails.
-			if (pde.eventID != EVENT_ID.GET_LATEST_QUEST_OBJECT_CLONE) 
+			if (evt.eventID != EVENT_ID.GET_LATEST_QUEST_OBJECT_CLONE) 
 			{
 				Fsm.Event(failure);
 				return;
@@ -29,7 +29,7 @@ namespace HutongGames.PlayMaker.Actions
 
 			// A fetch by id completes as Task<ParseObject>, so this cast matches the event ID
 			// checked above.
-			var t = (pde.task as System.Threading.Tasks.Task<ParseObject>);
+			var t = (evt.task as System.Threading.Tasks.Task<ParseObject>);
 
 			if (t.IsFaulted) 
 			{
@@ -38,7 +38,7 @@ namespace HutongGames.PlayMaker.Actions
 			}
 
 			// Stores the fetched copy as the clone, leaving the current quest object unchanged.
-			gr.SetQuestObjectClone(t.Result);
+			main.SetQuestObjectClone(t.Result);
 
 			Fsm.Event(successful);
 			

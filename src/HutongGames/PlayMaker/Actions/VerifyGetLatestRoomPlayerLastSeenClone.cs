@@ -19,11 +19,11 @@ namespace HutongGames.PlayMaker.Actions
 		
 		public override void OnEnter() 
 		{
-			QuestManager gr = QuestManagerCache.GetMain();
-			ParseDoneEvent pde = gr.evt;
+			QuestManager main = QuestManagerCache.GetMain();
+			ParseDoneEvent evt = main.evt;
 
 			// Fails unless the queued event came from the last-seen query.
-			if (pde.eventID != EVENT_ID.GET_LATEST_ROOM_PLAYER_LAST_SEEN_CLONE) 
+			if (evt.eventID != EVENT_ID.GET_LATEST_ROOM_PLAYER_LAST_SEEN_CLONE) 
 			{
 				Fsm.Event(failure);
 				return;
@@ -31,7 +31,7 @@ namespace HutongGames.PlayMaker.Actions
 
 			// FindAsync completes as Task<IEnumerable<ParseObject>>, so this cast matches that
 			// event ID.
-			var t = (pde.task as System.Threading.Tasks.Task<IEnumerable<ParseObject>>);
+			var t = (evt.task as System.Threading.Tasks.Task<IEnumerable<ParseObject>>);
 			
 			
 			if (t.IsFaulted) 
@@ -41,7 +41,7 @@ namespace HutongGames.PlayMaker.Actions
 			}
 			
 			// An empty result still counts as success and is stored as an empty set.
-			gr.SetRoomPlayerLastSeenClone(t.Result);
+			main.SetRoomPlayerLastSeenClone(t.Result);
 
 			Fsm.Event(successful);
 			

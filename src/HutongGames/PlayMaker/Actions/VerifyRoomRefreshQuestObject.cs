@@ -17,17 +17,17 @@ namespace HutongGames.PlayMaker.Actions
 		
 		public override void OnEnter() 
 		{
-			QuestManager gr = QuestManagerCache.GetMain();
-			ParseDoneEvent pde = gr.evt;
+			QuestManager main = QuestManagerCache.GetMain();
+			ParseDoneEvent evt = main.evt;
 
 			// Fails when the queued event is from any other request.
-			if (pde.eventID != EVENT_ID.ROOM_REFRESH_QUEST_OBJECT) 
+			if (evt.eventID != EVENT_ID.ROOM_REFRESH_QUEST_OBJECT) 
 			{
 				Fsm.Event(failure);
 				return;
 			}
 
-			var t = (pde.task as System.Threading.Tasks.Task<ParseObject>);
+			var t = (evt.task as System.Threading.Tasks.Task<ParseObject>);
 
 			if (t.IsFaulted) 
 			{
@@ -37,7 +37,7 @@ namespace HutongGames.PlayMaker.Actions
 
 			// Replaces the current quest object with the freshly fetched copy, dropping any
 			// unsaved local changes.
-			gr.SetQuestObject(t.Result);
+			main.SetQuestObject(t.Result);
 
 			Fsm.Event(successful);
 			

@@ -17,26 +17,25 @@ namespace HutongGames.PlayMaker.Actions
 		
 		public override void OnEnter() 
 		{
-			QuestManager gr = QuestManagerCache.GetMain();
-			ParseDoneEvent pde = gr.evt;
+			QuestManager main = QuestManagerCache.GetMain();
+			ParseDoneEvent evt = main.evt;
 
 			// Fails when the queued event is from any other request.
-			if (pde.eventID != EVENT_ID.ROOM_SAVE_QUEST_OBJECT) 
+			if (evt.eventID != EVENT_ID.ROOM_SAVE_QUEST_OBJECT) 
 			{
 				Fsm.Event(failure);
 				return;
 			}
 
 			// A save returns a plain Task, so only a fault can be checked here.
-			var t = (pde.task as System.Threading.Tasks.Task);
+			var t = (evt.task as System.Threading.Tasks.Task);
 			
 			if (t.IsFaulted) 
 			{
 				Fsm.Event(failure);
 				return;
 			}
-			
-			ParseObject game = gr.GetQuestObject();
+
 			Fsm.Event(successful);
 			
 		}
