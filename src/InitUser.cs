@@ -33,22 +33,22 @@ public class InitUser : MonoBehaviour
         InitUser.instanceCount = 0;
         // Create a set of new objects.
         // Get PlayerPrefs "user_account_tokens"
-        string[] pikachus = PlayerPrefsX.GetStringArray("user_account_tokens");
+        string[] tokens = PlayerPrefsX.GetStringArray("user_account_tokens");
         // With a missing or empty token array no panels are created, and the old ones are already
         // gone.
-        if (pikachus == null || pikachus.Length == 0)
+        if (tokens == null || tokens.Length == 0)
         {
         }
         else
         {
-            foreach (string pikachu in pikachus)
+            foreach (string token in tokens)
             {
                 // One panel per stored token; the prefab must carry a PanelUserSetPosAndValue
                 // component.
-                Transform newPrefab = (Transform)Instantiate(this.prefab);
+                Transform newPrefab = Instantiate(this.prefab);
                 // Set setPosAndValue
                 var setPosAndValue = newPrefab.GetComponent<PanelUserSetPosAndValue>();
-                setPosAndValue.SetText(pikachu);
+                setPosAndValue.SetText(token);
                 this.instances.Add(newPrefab);
             }
         }

@@ -37,11 +37,11 @@ public class LoginMachine
 
 	void SignUp(){
 		string deviceID = SystemInfo.deviceUniqueIdentifier;
-		string userName = SystemInfo.deviceUniqueIdentifier;
+		string password = SystemInfo.deviceUniqueIdentifier;
 		var user = new ParseUser()
 		{
 			Username = deviceID,
-			Password = userName
+			Password = password
 		};
         Debug.Log("Signing up...");
 		user.SignUpAsync().ContinueWith(t =>
@@ -59,10 +59,10 @@ public class LoginMachine
 	}
 
 	void Login(){
-        string device_id = SystemInfo.deviceUniqueIdentifier;
-        string user_name = SystemInfo.deviceUniqueIdentifier;
+        string deviceID = SystemInfo.deviceUniqueIdentifier;
+        string password = SystemInfo.deviceUniqueIdentifier;
         Debug.Log("Logging in...");
-        ParseUser.LogInAsync(device_id, user_name).ContinueWith(t =>
+        ParseUser.LogInAsync(deviceID, password).ContinueWith(t =>
         {
             main.QueueEvent(new ParseDoneEvent(EVENT_ID.LOGIN, t));
         });

@@ -128,20 +128,20 @@ public class PanelTweenAnimation : MonoBehaviour
 		{
 			EnableRaycast();
 		}
-		bool flag = true;
+		bool allComplete = true;
 		if (useFadeIn && !isFadeInComplete)
 		{
-			flag = false;
+			allComplete = false;
 		}
 		if (useMoveIn && !isMoveInComplete)
 		{
-			flag = false;
+			allComplete = false;
 		}
 		if (useScaleIn && !isScaleInComplete)
 		{
-			flag = false;
+			allComplete = false;
 		}
-		if (flag && In)
+		if (allComplete && In)
 		{
 			OnCompleteIn.Invoke();
 		}
@@ -156,23 +156,23 @@ public class PanelTweenAnimation : MonoBehaviour
 		{
 			EnableRaycast();
 		}
-		bool flag = true;
+		bool allComplete = true;
 		if (useFadeOut && !isFadeOutComplete)
 		{
-			flag = false;
+			allComplete = false;
 		}
 		if (useMoveOut && !isMoveOutComplete)
 		{
-			flag = false;
+			allComplete = false;
 		}
 		if (useScaleOut && !isScaleOutComplete)
 		{
-			flag = false;
+			allComplete = false;
 		}
-		if (flag && Out)
+		if (allComplete && Out)
 		{
 			OnCompleteOut.Invoke();
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 		}
 	}
 
@@ -181,21 +181,21 @@ public class PanelTweenAnimation : MonoBehaviour
 		canvasGroup = GetComponent<CanvasGroup>();
 		if (canvasGroup == null)
 		{
-			canvasGroup = base.gameObject.AddComponent<CanvasGroup>();
+			canvasGroup = gameObject.AddComponent<CanvasGroup>();
 		}
 		// The originals are read before the In "from" values overwrite the transform and alpha.
 		// The move-in tween targets moveOriginal, so this order matters.
-		scaleOriginal = base.transform.localScale;
+		scaleOriginal = transform.localScale;
 		fadeOriginal = canvasGroup.alpha;
-		moveOriginal = base.transform.localPosition;
+		moveOriginal = transform.localPosition;
 		if (Out)
 		{
 			if (useScaleOut)
 			{
-				base.transform.localScale = scaleOriginal;
+				transform.localScale = scaleOriginal;
 				// Auto-kill is off so the tween survives completion and can be replayed with
 				// Restart. Rewind leaves it parked at its start.
-				scaleOut = base.transform.DOScale(scaleOutToValue, scaleOutDuration).SetEase(scaleOutEasing).SetDelay(scaleOutDelay).SetAutoKill(false)
+				scaleOut = transform.DOScale(scaleOutToValue, scaleOutDuration).SetEase(scaleOutEasing).SetDelay(scaleOutDelay).SetAutoKill(false)
 					.SetId(PTA_TWEEN_ID)
 					.OnComplete(delegate
 					{
@@ -218,8 +218,8 @@ public class PanelTweenAnimation : MonoBehaviour
 			}
 			if (useMoveOut)
 			{
-				base.transform.localPosition = moveOriginal;
-				moveOut = base.transform.DOLocalMove(moveOutToValue, moveOutDuration).SetEase(moveOutEasing).SetDelay(moveOutDelay).SetAutoKill(false)
+				transform.localPosition = moveOriginal;
+				moveOut = transform.DOLocalMove(moveOutToValue, moveOutDuration).SetEase(moveOutEasing).SetDelay(moveOutDelay).SetAutoKill(false)
 					.SetId(PTA_TWEEN_ID)
 					.OnComplete(delegate
 					{
@@ -236,8 +236,8 @@ public class PanelTweenAnimation : MonoBehaviour
 		}
 		if (useScaleIn)
 		{
-			base.transform.localScale = scaleInFromValue;
-			scaleIn = base.transform.DOScale(scaleInToValue, scaleInDuration).SetEase(scaleInEasing).SetDelay(scaleInDelay).SetAutoKill(false)
+			transform.localScale = scaleInFromValue;
+			scaleIn = transform.DOScale(scaleInToValue, scaleInDuration).SetEase(scaleInEasing).SetDelay(scaleInDelay).SetAutoKill(false)
 				.SetId(PTA_TWEEN_ID)
 				.OnComplete(delegate
 				{
@@ -260,9 +260,9 @@ public class PanelTweenAnimation : MonoBehaviour
 		}
 		if (useMoveIn)
 		{
-			base.transform.localPosition = moveInFromValue;
+			transform.localPosition = moveInFromValue;
 			// Move-in has no "to" field. It always returns to the position the panel had in Awake.
-			moveIn = base.transform.DOLocalMove(moveOriginal, moveInDuration).SetEase(moveInEasing).SetDelay(moveInDelay).SetAutoKill(false)
+			moveIn = transform.DOLocalMove(moveOriginal, moveInDuration).SetEase(moveInEasing).SetDelay(moveInDelay).SetAutoKill(false)
 				.SetId(PTA_TWEEN_ID)
 				.OnComplete(delegate
 				{
@@ -300,11 +300,11 @@ public class PanelTweenAnimation : MonoBehaviour
 	/// </summary>
 	public void Enable()
 	{
-		if (base.gameObject.activeSelf)
+		if (gameObject.activeSelf)
 		{
 			DoIn();
 		}
-		base.gameObject.SetActive(true);
+		gameObject.SetActive(true);
 	}
 
 	/// <summary>
@@ -356,12 +356,12 @@ public class PanelTweenAnimation : MonoBehaviour
 			}
 			else
 			{
-				base.gameObject.SetActive(false);
+				gameObject.SetActive(false);
 			}
 		}
 		else
 		{
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 		}
 	}
 

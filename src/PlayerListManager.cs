@@ -76,9 +76,9 @@ public class PlayerListManager : MonoBehaviour
         {
             return;
         }
-        foreach (PlayerListItem i in items)
+        foreach (PlayerListItem item in items)
         {
-            i.Clear();
+            item.Clear();
         }
         activeItemCount = 0;
         Resize();

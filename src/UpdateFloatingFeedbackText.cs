@@ -73,31 +73,31 @@ public class UpdateFloatingFeedbackText : MonoBehaviour {
 	{
 		while (enabled) {
 
-			int patient = PlayingDataManager.Instance.zombieScore;
+			int zombieScore = PlayingDataManager.Instance.zombieScore;
 			if (oldNumber == -1)
-				oldNumber = patient;
+				oldNumber = zombieScore;
 
 			int direction = 0;
-			if (oldNumber < patient) {
+			if (oldNumber < zombieScore) {
 				direction = 1;	
-			} else if (oldNumber > patient) {
+			} else if (oldNumber > zombieScore) {
 				direction = -1;
 			}
 
-			if (oldNumber != patient) {
+			if (oldNumber != zombieScore) {
 
 				txt.enabled = true;
 
 				Animate (false);
 				// Closes half the gap every 0.1 s, truncated: from 0 to 5 it goes 2, 3, 4, then
 				// snaps to 5.
-				int add = (int)((patient - oldNumber) * 0.5F);
-				if ((patient - oldNumber) > 0) {
+				int add = (int)((zombieScore - oldNumber) * 0.5F);
+				if ((zombieScore - oldNumber) > 0) {
 					
 					txt.color = new Color (1, 0, 0);
 
 				}
-				if ((patient - oldNumber) < 0) {
+				if ((zombieScore - oldNumber) < 0) {
 					
 					txt.color = new Color (0, 0, 1);
 
@@ -106,7 +106,7 @@ public class UpdateFloatingFeedbackText : MonoBehaviour {
 
 				if (add == 0) {
 					
-					oldNumber = patient;
+					oldNumber = zombieScore;
 
 				} else {
 					oldNumber += add;

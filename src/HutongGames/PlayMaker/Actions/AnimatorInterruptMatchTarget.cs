@@ -30,12 +30,12 @@ namespace HutongGames.PlayMaker.Actions
 		public override void OnEnter()
 		{
 			GameObject ownerDefaultTarget = Fsm.GetOwnerDefaultTarget(gameObject);
-			if ((bool)ownerDefaultTarget)
+			if (ownerDefaultTarget)
 			{
-				Animator component = ownerDefaultTarget.GetComponent<Animator>();
-				if ((bool)component)
+				Animator animator = ownerDefaultTarget.GetComponent<Animator>();
+				if (animator)
 				{
-					component.InterruptMatchTarget(completeMatch.Value);
+					animator.InterruptMatchTarget(completeMatch.Value);
 				}
 			}
 			Finish();
