@@ -71,8 +71,8 @@ namespace Parse
         {
             if (v is Pointer p)
             {
-                ParseObject known1;
-                if (!include && known != null && known.TryGetValue(p.Id, out known1)) return known1;
+                ParseObject cached;
+                if (!include && known != null && known.TryGetValue(p.Id, out cached)) return cached;
                 ParseObject o = ParseObject.Create(p.ClassName);
                 o.objectId = p.Id;
                 Row r = Find(p.ClassName, p.Id);
